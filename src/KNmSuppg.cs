@@ -1,0 +1,566 @@
+namespace KNmSuppgBD
+{
+    using Midas;
+    using System;
+    using System.Runtime.InteropServices;
+    using System.ServiceModel;
+    using KNmSuppgBD.ServiceReference;
+
+    /// <summary>
+    /// COM class exposing the remote service to desktop callers. Before any other call,
+    /// Set_Appserver must create the channel and ProgramLogin must store the login data, because
+    /// the retry paths rebuild the session from both. Server faults are passed on with their own
+    /// message, and other failures are wrapped in a COMException whose text begins with the
+    /// exception type name.
+    /// </summary>
+    [Guid("A71D1EEA-4233-412E-BDF2-BC176AA83151"), ProgId("KNmSuppgBD.KNmSuppg"), ClassInterface(ClassInterfaceType.AutoDual), ComVisible(true)]
+    public class KNmSuppg : IKNmSuppg, IAppServer, IDisposable
+    {
+        /// <summary>
+        /// Null until Set_Appserver runs; until then every call fails with a
+        /// NullReferenceException, which is wrapped in a COMException.
+        /// </summary>
+        private IKNmSuppgWCF com;
+        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        /// <summary>
+        /// Kept so that a reconnect can log in again without the caller's involvement.
+        /// </summary>
+        private object g_data_in;
+        private object g_data_out;
+        private string g_Txterror;
+        private string g_valueA;
+        private string g_valueB;
+
+        public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+        {
+            try
+            {
+                object objA = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (objA == null)
+                {
+                    // A null result is returned to COM as DBNull so the caller gets a null
+                    // variant; the retry paths below keep the same rule.
+                    return DBNull.Value;
+                }
+                return objA;
+            }
+            catch (FaultException e)
+            {
+                throw new COMException(e.Message);
+            }
+            catch (CommunicationException)
+            {
+                // Only one reconnect and retry is made. If the retry also fails, its exception
+                // leaves this method without passing through the handlers below, so it is not
+                // wrapped in a COMException.
+                this.InicializaServer();
+                object obj3 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (obj3 == null)
+                {
+                    return DBNull.Value;
+                }
+                return obj3;
+            }
+            catch (TimeoutException)
+            {
+                this.InicializaServer();
+                object obj4 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (obj4 == null)
+                {
+                    return DBNull.Value;
+                }
+                return obj4;
+            }
+            catch (Exception exception)
+            {
+                throw new COMException(exception.GetType().FullName + exception.Message);
+            }
+        }
+
+        public object AS_DataRequest(string ProviderName, object Data)
+        {
+            object[] objArray;
+            // A DBNull from COM becomes a one-element array holding an empty string, so the
+            // service always gets an array. Any other non-array value fails the cast outside the
+            // try and is not wrapped in a COMException.
+            if (!(Data is DBNull))
+            {
+                objArray = (object[])Data;
+            }
+            else
+            {
+                objArray = new object[] { "" };
+            }
+            try
+            {
+                return this.com.AS_DataRequest(ProviderName, objArray);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                this.InicializaServer();
+                return this.com.AS_DataRequest(ProviderName, objArray);
+            }
+            catch (TimeoutException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + this.Message);
+            }
+            catch (Exception exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + exception3.Message);
+            }
+        }
+
+        public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
+        {
+            try
+            {
+                this.com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+            }
+            catch (FaultException e)
+            {
+                throw new COMException(e.Message);
+            }
+            catch (CommunicationException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (TimeoutException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + this.Message);
+            }
+            catch (Exception exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + exception3.Message);
+            }
+        }
+
+        public object AS_GetParams(string ProviderName, ref object OwnerData)
+        {
+            try
+            {
+                return this.com.AS_GetParams(ProviderName, ref OwnerData);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                this.InicializaServer();
+                return this.com.AS_GetParams(ProviderName, ref OwnerData);
+            }
+            catch (TimeoutException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + this.Message);
+            }
+            catch (Exception exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + exception3.Message);
+            }
+        }
+
+        public object AS_GetProviderNames()
+        {
+            try
+            {
+                return this.com.AS_GetProviderNames();
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                this.InicializaServer();
+                return this.com.AS_GetProviderNames();
+            }
+            catch (TimeoutException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + this.Message);
+            }
+            catch (Exception exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + exception3.Message);
+            }
+        }
+
+        public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
+        {
+            if (CommandText == null)
+            {
+                CommandText = "";
+            }
+            // DBNull becomes an empty string so the next step wraps it as a one-element array. For
+            // example, DBNull gives { "" } and a single value v gives { v }.
+            if (Params is DBNull)
+            {
+                Params = "";
+            }
+            object[] objArray = new object[1];
+            // The DBNull check is always true here, since DBNull was already replaced above; an
+            // object[] is passed through as it is.
+            if ((Params is object[]) && !(Params is DBNull))
+            {
+                objArray = (object[])Params;
+            }
+            else
+            {
+                objArray[0] = Params;
+            }
+            try
+            {
+                object obj2 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                // Params is cleared after every successful call, so any values the service writes
+                // back into objArray are never copied out to the caller.
+                Params = "";
+                return obj2;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                this.InicializaServer();
+                object obj4 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                Params = "";
+                return obj4;
+            }
+            catch (TimeoutException)
+            {
+                this.InicializaServer();
+                object obj5 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                Params = "";
+                return obj5;
+            }
+            catch (Exception exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + exception2.Message);
+            }
+        }
+
+        public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
+        {
+            try
+            {
+                return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                this.InicializaServer();
+                return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }
+            catch (TimeoutException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + this.Message);
+            }
+            catch (Exception exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + exception3.Message);
+            }
+        }
+
+        public void ActualizarSalidas(string pStCodProg)
+        {
+            try
+            {
+                this.com.ActualizarSalidas(pStCodProg);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                // Without a retry, a dropped channel is reported with the inactivity message, just
+                // as a timeout is.
+                throw new COMException(exception2.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public void AsignaEmpresa(object pDataIN)
+        {
+            try
+            {
+                // The cast is inside the try, so a non-array input comes back as a COMException
+                // naming InvalidCastException.
+                object[] objArray = (object[])pDataIN;
+                this.com.AsignaEmpresa(objArray);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT)
+        {
+            try
+            {
+                object[] objA = (object[])pArrPrograma;
+                object[] objArray = null;
+                this.com.BuscarPathProgramaArreglo(objA, pStParams, pStTipUsua, pStCodUsua, out objArray);
+                // pDataOUT is set only on success; every failure path throws.
+                pDataOUT = objArray;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public DateTime BuscarFechaServidor()
+        {
+            try
+            {
+                return this.com.BuscarFechaServidor();
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
+        {
+            try
+            {
+                object[] objArrayIn = (object[])pDataIN;
+                object[] objArray = null;
+                // pStError is filled by the service; on the retry paths it comes from the second
+                // call.
+                int num = this.com.EjecutarSQL(objArrayIn, out objArray, out pStError);
+                pDataOUT = objArray;
+                return num;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                this.InicializaServer();
+                // The input is cast again on each path because the array from the try block is out
+                // of scope in the handlers.
+                object[] objArray2 = (object[])pDataIN;
+                object[] objArray3 = null;
+                int num2 = this.com.EjecutarSQL(objArray2, out objArray3, out pStError);
+                pDataOUT = objArray3;
+                return num2;
+            }
+            catch (TimeoutException)
+            {
+                this.InicializaServer();
+                object[] objArray4 = (object[])pDataIN;
+                object[] objArray5 = null;
+                int num4 = this.com.EjecutarSQL(objArray4, out objArray5, out pStError);
+                pDataOUT = objArray5;
+                return num4;
+            }
+            catch (Exception exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + exception2.Message);
+            }
+        }
+
+        public int GenerarRMT(object pDataIN)
+        {
+            try
+            {
+                object[] objArray = (object[])pDataIN;
+                return this.com.GenerarRMT(objArray);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public int Generic(object pDataIN, out object pDataOUT)
+        {
+            object[] objArray;
+            // DBNull is mapped to { "" } as in AS_DataRequest, and a non-array input fails outside
+            // the try in the same way.
+            if (pDataIN is DBNull)
+            {
+                objArray = new object[] { "" };
+            }
+            else
+            {
+                objArray = (object[])pDataIN;
+            }
+            try
+            {
+                object[] objArray2;
+                int num = this.com.Generic(objArray, out objArray2);
+                pDataOUT = objArray2;
+                return num;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + this.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + exception4.Message);
+            }
+        }
+
+        private void InicializaServer()
+        {
+            this.Set_Appserver(this.g_valueA, this.g_valueB);
+            // Each retry path relies on this re-login: it rebuilds the channel from the address
+            // values kept by Set_Appserver and replays the login data kept by ProgramLogin. If
+            // neither has run yet, both are null and the rebuild goes ahead with them. A result of
+            // 1 aborts the retry with the server's error text.
+            if (this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror) == 1)
+            {
+                throw new COMException(this.g_Txterror);
+            }
+        }
+
+        /// <summary>
+        /// Empty handler; nothing in the code shown attaches it.
+        /// </summary>
+        private void OnChannelFaulted(object sender, EventArgs e)
+        {
+        }
+
+        public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
+        {
+            try
+            {
+                // The login data is kept before the call so InicializaServer can replay it after a
+                // dropped session, even if this attempt fails.
+                this.g_data_in = p_data_in;
+                object[] pDataIN = (object[])p_data_in;
+                object[] objArray = null;
+                int num = this.com.ProgramLogin(pDataIN, out objArray, out p_txtError);
+                p_data_out = objArray;
+                return num;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                // The connection failure is returned as an ordinary result (0 with the message in
+                // p_txtError) rather than thrown, so a caller must check p_txtError and not only
+                // the return value.
+                p_data_out = 0;
+                p_txtError = exception2.Message;
+                return 0;
+            }
+            catch (TimeoutException exception3)
+            {
+                p_data_out = 0;
+                p_txtError = exception3.Message;
+                return 0;
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.Message);
+            }
+        }
+
+        public void Set_Appserver(string valueA, string valueB)
+        {
+            this.g_valueA = valueA;
+            this.g_valueB = valueB;
+            
+            // The previous channel is replaced without being closed or aborted; only the newest
+            // channel is released by Dispose.
+            this.com = new KactusDiscovery.ServiceWrapper<IKNmSuppgWCF>(valueA, valueB).Channel;
+        }
+
+        public void Dispose()
+        {
+            if (this.com != null)
+            {
+                // A faulted channel throws if closed, so it is aborted instead; a healthy one is
+                // closed in the normal way.
+                if (((IClientChannel) this.com).State == CommunicationState.Faulted)
+                {
+                    ((IClientChannel) this.com).Abort();
+                }
+                else
+                {
+                    ((IClientChannel) this.com).Close();
+                }
+            }
+        }
+    }
+}
