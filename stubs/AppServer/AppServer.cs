@@ -9,7 +9,7 @@ namespace AppServer
     using System.Threading;
     using KNmSuppgBD.ServiceReference;
 
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true, UseSynchronizationContext = false)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class AppServerService : IKNmSuppgWCF
     {
         /// <summary>
@@ -54,6 +54,11 @@ namespace AppServer
             {
                 throw new FaultException("No login in this session");
             }
+        }
+
+        private static bool IsBlank(object[] data)
+        {
+            return data == null || data.Length == 0 || string.IsNullOrWhiteSpace(data[0] as string);
         }
 
         private static List<object> Provider(string name)
@@ -133,7 +138,7 @@ namespace AppServer
         {
             this.Touch();
             pDataOUT = null;
-            if (pDataIN == null || pDataIN.Length == 0 || string.IsNullOrWhiteSpace(pDataIN[0] as string))
+            if (IsBlank(pDataIN))
             {
                 pStError = "Login needs a user";
                 return 1;
@@ -188,7 +193,7 @@ namespace AppServer
         {
             this.Check();
             pDataOUT = null;
-            if (pDataIN == null || pDataIN.Length == 0 || string.IsNullOrWhiteSpace(pDataIN[0] as string))
+            if (IsBlank(pDataIN))
             {
                 pStError = "The SQL statement is blank";
                 return 1;
