@@ -517,18 +517,17 @@ namespace KNmSuppgBD
             }
             catch (CommunicationException exception2)
             {
-                // The connection failure is returned as an ordinary result (0 with the message in
-                // p_txtError) rather than thrown, so a caller must check p_txtError and not only
-                // the return value.
+                // The connection failure is returned as a failed login (1 with the message in
+                // p_txtError) rather than thrown, so InicializaServer stops its retry.
                 p_data_out = 0;
                 p_txtError = exception2.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException exception3)
             {
                 p_data_out = 0;
                 p_txtError = exception3.Message;
-                return 0;
+                return 1;
             }
             catch (Exception exception4)
             {
@@ -541,9 +540,14 @@ namespace KNmSuppgBD
             this.g_valueA = valueA;
             this.g_valueB = valueB;
             
-            // The previous channel is replaced without being closed or aborted; only the newest
-            // channel is released by Dispose.
+            // The previous channel is aborted once the new one stands, so its connection is not
+            // left open; Dispose releases the newest one.
+            IKNmSuppgWCF previous = this.com;
             this.com = new KactusDiscovery.ServiceWrapper<IKNmSuppgWCF>(valueA, valueB).Channel;
+            if (previous != null)
+            {
+                ((IClientChannel) previous).Abort();
+            }
         }
 
         public void Dispose()

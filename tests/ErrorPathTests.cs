@@ -1,7 +1,9 @@
 namespace KNmSuppgBD.Tests
 {
     using System;
+    using System.Reflection;
     using System.Runtime.InteropServices;
+    using System.ServiceModel;
     using System.Threading;
     using Xunit;
 
@@ -63,6 +65,15 @@ namespace KNmSuppgBD.Tests
         }
 
         [Fact]
+        public void SetAppserverAgainReleasesThePreviousChannel()
+        {
+            FieldInfo com = typeof(KNmSuppg).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
+            ICommunicationObject previous = (ICommunicationObject)com.GetValue(this.suppg);
+            this.suppg.Set_Appserver("KNmSuppgTcp", this.server.Address);
+            Assert.Equal(CommunicationState.Closed, previous.State);
+        }
+
+        [Fact]
         public void ADroppedSessionReconnectsWhereTheCodeRetries()
         {
             int errorCount;
@@ -87,7 +98,7 @@ namespace KNmSuppgBD.Tests
 
             Assert.EndsWith(Inactivity, Assert.Throws<COMException>(() => date.BuscarFechaServidor()).Message);
             date.Dispose();
-            Assert.Equal(0, login.ProgramLogin(new object[] { "eva" }, out dataOut, out error));
+            Assert.Equal(1, login.ProgramLogin(new object[] { "eva" }, out dataOut, out error));
             Assert.NotEmpty(error);
         }
     }
