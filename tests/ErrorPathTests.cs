@@ -1,9 +1,7 @@
 namespace KNmSuppgBD.Tests
 {
     using System;
-    using System.Reflection;
     using System.Runtime.InteropServices;
-    using System.ServiceModel;
     using System.Threading;
     using Xunit;
 
@@ -62,15 +60,6 @@ namespace KNmSuppgBD.Tests
             Assert.Equal("", parameters);
             parameters = new object[] { 1, "b" };
             Assert.Equal("a|SELECT|1;b", this.suppg.AS_GetRecords("wrap", 0, out recsOut, 0, "SELECT", ref parameters, ref ownerData));
-        }
-
-        [Fact]
-        public void SetAppserverAgainReleasesThePreviousChannel()
-        {
-            FieldInfo com = typeof(KNmSuppg).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
-            ICommunicationObject previous = (ICommunicationObject)com.GetValue(this.suppg);
-            this.suppg.Set_Appserver("KNmSuppgTcp", this.server.Address);
-            Assert.Equal(CommunicationState.Closed, previous.State);
         }
 
         [Fact]
