@@ -35,14 +35,14 @@ namespace KNmSuppgBD
         {
             try
             {
-                object objA = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (objA == null)
+                object result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (result == null)
                 {
                     // A null result is returned to COM as DBNull so the caller gets a null
                     // variant; the retry paths below keep the same rule.
                     return DBNull.Value;
                 }
-                return objA;
+                return result;
             }
             catch (FaultException exception)
             {
@@ -54,22 +54,22 @@ namespace KNmSuppgBD
                 // leaves this method without passing through the handlers below, so it is not
                 // wrapped in a COMException.
                 this.InicializaServer();
-                object obj3 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj3 == null)
+                object result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (result == null)
                 {
                     return DBNull.Value;
                 }
-                return obj3;
+                return result;
             }
             catch (TimeoutException)
             {
                 this.InicializaServer();
-                object obj4 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj4 == null)
+                object result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (result == null)
                 {
                     return DBNull.Value;
                 }
-                return obj4;
+                return result;
             }
             catch (Exception exception)
             {
@@ -79,21 +79,21 @@ namespace KNmSuppgBD
 
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] objArray;
+            object[] dataArray;
             // A DBNull from COM becomes a one-element array holding an empty string, so the
             // service always gets an array. Any other non-array value fails the cast outside the
             // try and is not wrapped in a COMException.
             if (!(Data is DBNull))
             {
-                objArray = (object[])Data;
+                dataArray = (object[])Data;
             }
             else
             {
-                objArray = new object[] { "" };
+                dataArray = new object[] { "" };
             }
             try
             {
-                return this.com.AS_DataRequest(ProviderName, objArray);
+                return this.com.AS_DataRequest(ProviderName, dataArray);
             }
             catch (FaultException exception)
             {
@@ -102,7 +102,7 @@ namespace KNmSuppgBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                return this.com.AS_DataRequest(ProviderName, objArray);
+                return this.com.AS_DataRequest(ProviderName, dataArray);
             }
             catch (TimeoutException exception)
             {
@@ -200,24 +200,24 @@ namespace KNmSuppgBD
             {
                 Params = "";
             }
-            object[] objArray = new object[1];
+            object[] paramArray = new object[1];
             // The DBNull check is always true here, since DBNull was already replaced above; an
             // object[] is passed through as it is.
             if ((Params is object[]) && !(Params is DBNull))
             {
-                objArray = (object[])Params;
+                paramArray = (object[])Params;
             }
             else
             {
-                objArray[0] = Params;
+                paramArray[0] = Params;
             }
             try
             {
-                object obj2 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                object records = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramArray, ref OwnerData);
                 // Params is cleared after every successful call, so any values the service writes
-                // back into objArray are never copied out to the caller.
+                // back into paramArray are never copied out to the caller.
                 Params = "";
-                return obj2;
+                return records;
             }
             catch (FaultException exception)
             {
@@ -226,16 +226,16 @@ namespace KNmSuppgBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                object obj4 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                object records = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramArray, ref OwnerData);
                 Params = "";
-                return obj4;
+                return records;
             }
             catch (TimeoutException)
             {
                 this.InicializaServer();
-                object obj5 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                object records = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramArray, ref OwnerData);
                 Params = "";
-                return obj5;
+                return records;
             }
             catch (Exception exception)
             {
@@ -300,8 +300,7 @@ namespace KNmSuppgBD
             {
                 // The cast is inside the try, so a non-array input comes back as a COMException
                 // naming InvalidCastException.
-                object[] objArray = (object[])pDataIN;
-                this.com.AsignaEmpresa(objArray);
+                this.com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException exception)
             {
@@ -325,11 +324,10 @@ namespace KNmSuppgBD
         {
             try
             {
-                object[] objA = (object[])pArrPrograma;
-                object[] objArray = null;
-                this.com.BuscarPathProgramaArreglo(objA, pStParams, pStTipUsua, pStCodUsua, out objArray);
+                object[] dataOut;
+                this.com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out dataOut);
                 // pDataOUT is set only on success; every failure path throws.
-                pDataOUT = objArray;
+                pDataOUT = dataOut;
             }
             catch (FaultException exception)
             {
@@ -377,13 +375,12 @@ namespace KNmSuppgBD
         {
             try
             {
-                object[] objArrayIn = (object[])pDataIN;
-                object[] objArray = null;
+                object[] dataOut;
                 // pStError is filled by the service; on the retry paths it comes from the second
                 // call.
-                int num = this.com.EjecutarSQL(objArrayIn, out objArray, out pStError);
-                pDataOUT = objArray;
-                return num;
+                int result = this.com.EjecutarSQL((object[])pDataIN, out dataOut, out pStError);
+                pDataOUT = dataOut;
+                return result;
             }
             catch (FaultException exception)
             {
@@ -392,22 +389,18 @@ namespace KNmSuppgBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                // The input is cast again on each path because the array from the try block is out
-                // of scope in the handlers.
-                object[] objArray2 = (object[])pDataIN;
-                object[] objArray3 = null;
-                int num2 = this.com.EjecutarSQL(objArray2, out objArray3, out pStError);
-                pDataOUT = objArray3;
-                return num2;
+                object[] dataOut;
+                int result = this.com.EjecutarSQL((object[])pDataIN, out dataOut, out pStError);
+                pDataOUT = dataOut;
+                return result;
             }
             catch (TimeoutException)
             {
                 this.InicializaServer();
-                object[] objArray4 = (object[])pDataIN;
-                object[] objArray5 = null;
-                int num4 = this.com.EjecutarSQL(objArray4, out objArray5, out pStError);
-                pDataOUT = objArray5;
-                return num4;
+                object[] dataOut;
+                int result = this.com.EjecutarSQL((object[])pDataIN, out dataOut, out pStError);
+                pDataOUT = dataOut;
+                return result;
             }
             catch (Exception exception)
             {
@@ -419,8 +412,7 @@ namespace KNmSuppgBD
         {
             try
             {
-                object[] objArray = (object[])pDataIN;
-                return this.com.GenerarRMT(objArray);
+                return this.com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException exception)
             {
@@ -442,23 +434,23 @@ namespace KNmSuppgBD
 
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] objArray;
+            object[] dataIn;
             // DBNull is mapped to { "" } as in AS_DataRequest, and a non-array input fails outside
             // the try in the same way.
             if (pDataIN is DBNull)
             {
-                objArray = new object[] { "" };
+                dataIn = new object[] { "" };
             }
             else
             {
-                objArray = (object[])pDataIN;
+                dataIn = (object[])pDataIN;
             }
             try
             {
-                object[] objArray2;
-                int num = this.com.Generic(objArray, out objArray2);
-                pDataOUT = objArray2;
-                return num;
+                object[] dataOut;
+                int result = this.com.Generic(dataIn, out dataOut);
+                pDataOUT = dataOut;
+                return result;
             }
             catch (FaultException exception)
             {
@@ -505,11 +497,10 @@ namespace KNmSuppgBD
                 // The login data is kept before the call so InicializaServer can replay it after a
                 // dropped session, even if this attempt fails.
                 this.g_data_in = p_data_in;
-                object[] pDataIN = (object[])p_data_in;
-                object[] objArray = null;
-                int num = this.com.ProgramLogin(pDataIN, out objArray, out p_txtError);
-                p_data_out = objArray;
-                return num;
+                object[] dataOut;
+                int result = this.com.ProgramLogin((object[])p_data_in, out dataOut, out p_txtError);
+                p_data_out = dataOut;
+                return result;
             }
             catch (FaultException exception)
             {
