@@ -201,9 +201,8 @@ namespace KNmSuppgBD
                 Params = "";
             }
             object[] paramArray = new object[1];
-            // The DBNull check is always true here, since DBNull was already replaced above; an
-            // object[] is passed through as it is.
-            if ((Params is object[]) && !(Params is DBNull))
+            // An object[] is passed through as it is.
+            if (Params is object[])
             {
                 paramArray = (object[])Params;
             }
