@@ -4,7 +4,7 @@ namespace KNmSuppgBD {
 
     [ComVisible(true), Guid("22EE992C-F45A-47D9-8E5E-ABDB1603E8F6")]
     public interface IKNmSuppg {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string endpointName, string address);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

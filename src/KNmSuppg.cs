@@ -28,8 +28,8 @@ namespace KNmSuppgBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_endpointName;
+        private string g_address;
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -471,9 +471,9 @@ namespace KNmSuppgBD
 
         private void InicializaServer()
         {
-            this.Set_Appserver(this.g_valueA, this.g_valueB);
-            // Each retry path relies on this re-login: it rebuilds the channel from the address
-            // values kept by Set_Appserver and replays the login data kept by ProgramLogin. If
+            this.Set_Appserver(this.g_endpointName, this.g_address);
+            // Each retry path relies on this re-login: it rebuilds the channel from the endpoint
+            // name and address kept by Set_Appserver and replays the login data kept by ProgramLogin. If
             // neither has run yet, both are null and the rebuild goes ahead with them. A result of
             // 1 aborts the retry with the server's error text.
             if (this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror) == 1)
@@ -525,15 +525,15 @@ namespace KNmSuppgBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string endpointName, string address)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_endpointName = endpointName;
+            this.g_address = address;
             
             // The previous channel is aborted once the new one stands, so its connection is not
             // left open; Dispose releases the newest one.
             IKNmSuppgWCF previous = this.com;
-            this.com = new KactusDiscovery.ServiceWrapper<IKNmSuppgWCF>(valueA, valueB).Channel;
+            this.com = new KactusDiscovery.ServiceWrapper<IKNmSuppgWCF>(endpointName, address).Channel;
             if (previous != null)
             {
                 ((IClientChannel) previous).Abort();

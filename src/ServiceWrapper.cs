@@ -8,9 +8,9 @@ namespace KactusDiscovery
     /// </summary>
     public class ServiceWrapper<T>
     {
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string endpointName, string address)
         {
-            this.Channel = new ChannelFactory<T>(valueA, new EndpointAddress(valueB)).CreateChannel();
+            this.Channel = new ChannelFactory<T>(endpointName, new EndpointAddress(address)).CreateChannel();
         }
 
         public T Channel { get; private set; }
