@@ -21,7 +21,7 @@ namespace KNmSuppgBD
         /// NullReferenceException, which is wrapped in a COMException.
         /// </summary>
         private IKNmSuppgWCF com;
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string inactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         /// <summary>
         /// Kept so that a reconnect can log in again without the caller's involvement.
         /// </summary>
@@ -106,7 +106,7 @@ namespace KNmSuppgBD
             }
             catch (TimeoutException exception)
             {
-                throw new COMException(exception.GetType().FullName + this.Message);
+                throw new COMException(exception.GetType().FullName + this.inactivityMessage);
             }
             catch (Exception exception)
             {
@@ -130,7 +130,7 @@ namespace KNmSuppgBD
             }
             catch (TimeoutException exception)
             {
-                throw new COMException(exception.GetType().FullName + this.Message);
+                throw new COMException(exception.GetType().FullName + this.inactivityMessage);
             }
             catch (Exception exception)
             {
@@ -155,7 +155,7 @@ namespace KNmSuppgBD
             }
             catch (TimeoutException exception)
             {
-                throw new COMException(exception.GetType().FullName + this.Message);
+                throw new COMException(exception.GetType().FullName + this.inactivityMessage);
             }
             catch (Exception exception)
             {
@@ -180,7 +180,7 @@ namespace KNmSuppgBD
             }
             catch (TimeoutException exception)
             {
-                throw new COMException(exception.GetType().FullName + this.Message);
+                throw new COMException(exception.GetType().FullName + this.inactivityMessage);
             }
             catch (Exception exception)
             {
@@ -259,7 +259,7 @@ namespace KNmSuppgBD
             }
             catch (TimeoutException exception)
             {
-                throw new COMException(exception.GetType().FullName + this.Message);
+                throw new COMException(exception.GetType().FullName + this.inactivityMessage);
             }
             catch (Exception exception)
             {
@@ -281,11 +281,11 @@ namespace KNmSuppgBD
             {
                 // Without a retry, a dropped channel is reported with the inactivity message, just
                 // as a timeout is.
-                throw new COMException(exception.GetType().FullName + "  " + this.Message);
+                throw new COMException(exception.GetType().FullName + "  " + this.inactivityMessage);
             }
             catch (TimeoutException exception)
             {
-                throw new COMException(exception.GetType().FullName + "  " + this.Message);
+                throw new COMException(exception.GetType().FullName + "  " + this.inactivityMessage);
             }
             catch (Exception exception)
             {
@@ -307,11 +307,11 @@ namespace KNmSuppgBD
             }
             catch (CommunicationException exception)
             {
-                throw new COMException(exception.GetType().FullName + "  " + this.Message);
+                throw new COMException(exception.GetType().FullName + "  " + this.inactivityMessage);
             }
             catch (TimeoutException exception)
             {
-                throw new COMException(exception.GetType().FullName + "  " + this.Message);
+                throw new COMException(exception.GetType().FullName + "  " + this.inactivityMessage);
             }
             catch (Exception exception)
             {
@@ -334,11 +334,11 @@ namespace KNmSuppgBD
             }
             catch (CommunicationException exception)
             {
-                throw new COMException(exception.GetType().FullName + "  " + this.Message);
+                throw new COMException(exception.GetType().FullName + "  " + this.inactivityMessage);
             }
             catch (TimeoutException exception)
             {
-                throw new COMException(exception.GetType().FullName + "  " + this.Message);
+                throw new COMException(exception.GetType().FullName + "  " + this.inactivityMessage);
             }
             catch (Exception exception)
             {
@@ -358,11 +358,11 @@ namespace KNmSuppgBD
             }
             catch (CommunicationException exception)
             {
-                throw new COMException(exception.GetType().FullName + "  " + this.Message);
+                throw new COMException(exception.GetType().FullName + "  " + this.inactivityMessage);
             }
             catch (TimeoutException exception)
             {
-                throw new COMException(exception.GetType().FullName + "  " + this.Message);
+                throw new COMException(exception.GetType().FullName + "  " + this.inactivityMessage);
             }
             catch (Exception exception)
             {
@@ -419,11 +419,11 @@ namespace KNmSuppgBD
             }
             catch (CommunicationException exception)
             {
-                throw new COMException(exception.GetType().FullName + "  " + this.Message);
+                throw new COMException(exception.GetType().FullName + "  " + this.inactivityMessage);
             }
             catch (TimeoutException exception)
             {
-                throw new COMException(exception.GetType().FullName + "  " + this.Message);
+                throw new COMException(exception.GetType().FullName + "  " + this.inactivityMessage);
             }
             catch (Exception exception)
             {
@@ -457,11 +457,11 @@ namespace KNmSuppgBD
             }
             catch (CommunicationException exception)
             {
-                throw new COMException(exception.GetType().FullName + this.Message);
+                throw new COMException(exception.GetType().FullName + this.inactivityMessage);
             }
             catch (TimeoutException exception)
             {
-                throw new COMException(exception.GetType().FullName + this.Message);
+                throw new COMException(exception.GetType().FullName + this.inactivityMessage);
             }
             catch (Exception exception)
             {
