@@ -483,7 +483,7 @@ namespace KNmSuppgBD
         }
 
         /// <summary>
-        /// Empty handler; nothing in the code shown attaches it.
+        /// Empty handler; nothing attaches it.
         /// </summary>
         private void OnChannelFaulted(object sender, EventArgs e)
         {
