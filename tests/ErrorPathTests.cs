@@ -6,7 +6,7 @@ namespace KNmSuppgBD.Tests
     using Xunit;
 
     /// <summary>
-    /// The rules and error paths that the jobs rest on.
+    /// The rules and error paths that the calls rest on.
     /// </summary>
     public class ErrorPathTests : IClassFixture<AppServerHost>, IDisposable
     {

@@ -5,13 +5,13 @@ namespace KNmSuppgBD.Tests
     using Xunit;
 
     /// <summary>
-    /// One test a job, each through a KNmSuppg logged in to the stand-in and disposed after it.
+    /// One test a call, each through a KNmSuppg logged in to the stand-in and disposed after it.
     /// </summary>
-    public class JobTests : IClassFixture<AppServerHost>, IDisposable
+    public class KNmSuppgTests : IClassFixture<AppServerHost>, IDisposable
     {
         private readonly KNmSuppg suppg;
 
-        public JobTests(AppServerHost server)
+        public KNmSuppgTests(AppServerHost server)
         {
             this.suppg = server.Connect("ana");
         }
